@@ -17,6 +17,11 @@ public class BonusGateScript : MonoBehaviour
 	public bool spawnCoinsOnPicked;
 	public GameObject subCoin;
 
+	private void Awake()
+	{
+		SetStartColors();
+	}
+
 	private void Start()
 	{
 		myMeshesMaterials = new List<Material>();

@@ -283,8 +283,7 @@ public class CrossroadCarScript : MonoBehaviour {
 			// Opposing cars face the other way, so their left and right are mirrored.
 			toChange *= opMultiplier;
 			avoiding = true;
-			// LineChanged runs before line is updated below, so the target x is still worked out
-			// from the old line.
+			line += toChange;
 			LineChanged();
 			lastChangedLine = Time.time;
 			if (anim) {
@@ -295,7 +294,6 @@ public class CrossroadCarScript : MonoBehaviour {
 				}
 			}
 		}
-		line += toChange;
 	}
 
 	void OnTriggerEnter(Collider other) {

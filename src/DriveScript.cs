@@ -389,6 +389,8 @@ public class DriveScript : MonoBehaviour
         lastCarPosX = transform.position.x;
         ManageScore();
         ManageOtherUI();
+        ManageEnergy();
+        ManageNotDriving();
 
         if (Input.GetKeyDown(KeyCode.Escape))
         {

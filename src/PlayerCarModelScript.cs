@@ -61,7 +61,7 @@ public class PlayerCarModelScript : MonoBehaviour {
 		lastTiltMultiplier = 1;
 		NitroChange(false);
 		
-		carSelected = PlayerPrefs.GetInt("CarSelected");
+		carSelected = PlayerPrefs.GetInt("ShopCarSelected");
 		// carSelected + 1 can never equal carSelected, so the first Update runs CarsChanged again.
 		// lastCarSkinId = -1 forces another run for the skin.
 		lastCarSelected = carSelected + 1;

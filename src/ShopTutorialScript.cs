@@ -97,6 +97,7 @@ public class ShopTutorialScript : MonoBehaviour
 		{
 			stage = "tutorialDone";
 			PlayerPrefs.SetString("ShopTutStage", stage);
+			PlayerPrefs.SetInt("tutorialPlayed", 1);
 			PlayerPrefs.SetString("SceneToLoad", "tutorial3");
 			Camera.main.GetComponent<MainMenuScript>().LoadLevel("tutorial3");
 			Debug.Log("Loading tutorial3...");

@@ -8,6 +8,11 @@ public class SpawnGreenLineScript : MonoBehaviour
     private bool enablingLine;
     private GameObject myLine;
     private bool endedEnabling;
+
+    void Start()
+    {
+        SpawnLine(Random.Range(0, 4));
+    }
    
     public void SpawnLine(int line)
     {
@@ -29,6 +34,7 @@ public class SpawnGreenLineScript : MonoBehaviour
         // gives z = 2.25.
         spawnPos.z = ((line - 2) + 0.5f) * 1.5f;
         myLine = Instantiate(greenLinePrefab, spawnPos + transform.position, greenLinePrefab.transform.rotation, this.gameObject.transform) as GameObject;
+        myLine.GetComponentInChildren<GreenLineScript>().myLine = line;
 
         foreach (MeshRenderer child in myLine.GetComponentsInChildren<MeshRenderer>())
         {

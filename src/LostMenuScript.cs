@@ -1,0 +1,6 @@
+/// <summary>
+/// The end-of-run menu's scene changes.
+/// </summary>
+public class LostMenuScript : LevelChangerScript
+{
+}
