@@ -1554,12 +1554,13 @@ public class DriveScript : MonoBehaviour
     // Control scripts.
     public void SwipedRight()
     {
-
-
+        line += 1;
+        touchLine = line;
     }
     public void SwipedLeft()
     {
-
+        line -= 1;
+        touchLine = line;
     }
     public void SwipedUp()
     {
