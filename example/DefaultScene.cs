@@ -96,7 +96,7 @@ public static class DefaultScene
                 var line = road.AddComponent<SpawnGreenLineScript>();
                 line.greenLinePrefab = greenLine;
             }
-            if (i == 3) BonusGate(road.transform, coin);
+            if (i == 3) BonusGate(road.transform, CoinPrefab(true));
         }
 
         // The player car and what DriveScript.Start looks up.
@@ -166,7 +166,7 @@ public static class DefaultScene
         Box<BoxCollider>(trigger, new Vector3(2.2f, 1.2f, 4.4f), Vector3.zero, true);
         var shield = Make<PlayerShieldScript>("Shield", car.transform);
         var capsule = shield.gameObject.AddComponent<CapsuleCollider>();
-        capsule.isTrigger = true; capsule.radius = 0.7f; capsule.height = 4.2f;
+        capsule.isTrigger = true; capsule.radius = 0.7f; capsule.height = 4.4f; capsule.direction = 2;
 
         var d = car.AddComponent<DriveScript>();
         d.loadFromShop = true; d.allowCrashCar = true;
@@ -186,7 +186,9 @@ public static class DefaultScene
         var crash = Host.Prefab("CrashCar", typeof(Rigidbody), typeof(Animator));
         crash.tag = "EnemyCar"; crash.layer = 9;
         crash.GetComponent<Rigidbody>().useGravity = false;
-        crash.AddComponent<CrashCarScript>().speed = -15;
+        crash.AddComponent<CrashCarScript>().speed = 15;
+        var crashEnemy = crash.AddComponent<EnemyCarScript>();
+        crashEnemy.undestroyableCar = true; crashEnemy.enabled = false;
         crash.GetComponent<CrashCarScript>().defRot = new Vector3(0, -90, 0);
         Box<BoxCollider>(crash, new Vector3(1.2f, 1.2f, 3.6f), new Vector3(0, 0.1f, 0));
         d.crashCar = crash;
@@ -247,7 +249,7 @@ public static class DefaultScene
         car.tag = "EnemyCar"; car.layer = 9;
         var rb = car.GetComponent<Rigidbody>();
         rb.isKinematic = true; rb.useGravity = false; rb.mass = 1000;
-        Box<BoxCollider>(car, new Vector3(1.2f, 1.2f, 3.8f), new Vector3(0, 0.1f, 0));
+        Box<BoxCollider>(car, new Vector3(1.2f, 1.4f, 3.8f), new Vector3(0, 0.6f, 0));
         Make("Model", car.transform).SetActive(false);
         var e = car.AddComponent<EnemyCarScript>();
         e.myEngineAudioSource = car.GetComponent<AudioSource>();
@@ -258,14 +260,16 @@ public static class DefaultScene
         return car;
     }
 
-    static GameObject CoinPrefab()
+    /// <summary>A coin; a gate's coin grows in from small.</summary>
+    public static GameObject CoinPrefab(bool fromGate = false)
     {
-        var coin = Host.Prefab("Coin", typeof(CoinScript));
+        var coin = Host.Prefab("Coin");
         coin.tag = "Coin";
         var c = coin.AddComponent<SphereCollider>();
         c.isTrigger = true; c.radius = 0.6f;
-        var s = coin.GetComponent<CoinScript>();
+        var s = Make<CoinScript>("Model", coin.transform);
         s.rotSpeed = 180; s.floatSpeed = 0.5f; s.floatMaxY = 0.2f;
+        if (fromGate) { coin.AddComponent<SubcoinScript>(); coin.transform.localScale = Vector3.one * 0.1f; }
         return coin;
     }
 
@@ -285,15 +289,16 @@ public static class DefaultScene
         return line;
     }
 
-    static void BonusGate(Transform road, GameObject coin)
+    public static BonusGateScript BonusGate(Transform road, GameObject coin, float x = -10)
     {
         var gate = Make("BonusGate", road);
-        gate.transform.localPosition = new Vector3(-10, 0, 0);
+        gate.transform.localPosition = new Vector3(x, 0, 0);
         Box<BoxCollider>(gate, new Vector3(1, 3, 6), new Vector3(0, 1.5f, 0), true);
         var g = gate.AddComponent<BonusGateScript>();
         g.myMeshes = new[] { Make<MeshRenderer>("Frame", gate.transform) };
         g.notPickedColor = Color.white; g.pickedColor = new Color(0, 1, 0); g.missedColor = Color.red;
         g.spawnCoinsOnPicked = true; g.subCoin = coin;
         Make("Number", gate.transform, typeof(TextMesh)).AddComponent<BrankaInfoScript>();
+        return g;
     }
 }
