@@ -166,7 +166,7 @@ public static class DefaultScene
         Box<BoxCollider>(trigger, new Vector3(2.2f, 1.2f, 4.4f), Vector3.zero, true);
         var shield = Make<PlayerShieldScript>("Shield", car.transform);
         var capsule = shield.gameObject.AddComponent<CapsuleCollider>();
-        capsule.isTrigger = true; capsule.radius = 0.7f; capsule.height = 4.4f; capsule.direction = 2;
+        capsule.isTrigger = true; capsule.radius = 0.7f; capsule.height = 2f;
 
         var d = car.AddComponent<DriveScript>();
         d.loadFromShop = true; d.allowCrashCar = true;
@@ -187,8 +187,6 @@ public static class DefaultScene
         crash.tag = "EnemyCar"; crash.layer = 9;
         crash.GetComponent<Rigidbody>().useGravity = false;
         crash.AddComponent<CrashCarScript>().speed = 15;
-        var crashEnemy = crash.AddComponent<EnemyCarScript>();
-        crashEnemy.undestroyableCar = true; crashEnemy.enabled = false;
         crash.GetComponent<CrashCarScript>().defRot = new Vector3(0, -90, 0);
         Box<BoxCollider>(crash, new Vector3(1.2f, 1.2f, 3.6f), new Vector3(0, 0.1f, 0));
         d.crashCar = crash;
@@ -235,6 +233,7 @@ public static class DefaultScene
         d.lostScoreObject = Make("Score", d.lostMenu.transform, typeof(Text));
         d.lostHighScoreObject = Make("Best", d.lostMenu.transform, typeof(Text));
         d.lostNewBestObject = Make("NewBest", d.lostMenu.transform);
+        d.lostNewBestObject.SetActive(false);
         d.lostMenu.SetActive(false);
         d.reviveBtnObject = Make("Revive", canvas, typeof(Button));
         Make<Image>("ReviveFill", d.reviveBtnObject.transform);

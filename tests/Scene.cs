@@ -1,4 +1,5 @@
 using System;
+using Object = UnityEngine.Object;
 using UnityEngine;
 using Xunit;
 
@@ -35,5 +36,19 @@ public abstract class SceneTest : IDisposable
     {
         float end = Time.unscaledTime + seconds;
         while (Time.unscaledTime < end - 1e-4f) { Input.Press(KeyCode.UpArrow); Host.Frame(); }
+    }
+}
+
+public static class Spawn
+{
+    /// <summary>An enemy car from the scene's road spawner, placed as the spawner places it.</summary>
+    public static EnemyCarScript Enemy(float x, int line, bool undestroyable = false)
+    {
+        var spawner = Object.FindObjectsOfType<SpawnEnemiesOnRoadScript>()[0];
+        GameObject prefab = undestroyable ? spawner.undestroyableEnemies[0] : spawner.enemies[0];
+        var e = Object.Instantiate(prefab, new Vector3(x, 0.5f, 0), Quaternion.identity).GetComponent<EnemyCarScript>();
+        e.line = line;
+        e.MyStart();
+        return e;
     }
 }

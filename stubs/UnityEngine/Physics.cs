@@ -69,16 +69,7 @@ namespace UnityEngine
     {
         public Vector3 center;
         public float radius = 0.5f, height = 2f;
-        /// <summary>Axis of the capsule's length: 0 x, 1 y, 2 z.</summary>
-        public int direction = 1;
-        internal override Vector3 LocalExtents
-        {
-            get
-            {
-                float l = Math.Max(radius, height / 2f);
-                return new Vector3(direction == 0 ? l : radius, direction == 1 ? l : radius, direction == 2 ? l : radius);
-            }
-        }
+        internal override Vector3 LocalExtents => new Vector3(radius, Math.Max(radius, height / 2f), radius);
         internal override Vector3 LocalCenter => center;
     }
 
