@@ -242,7 +242,7 @@ public static class DefaultScene
         return car;
     }
 
-    static GameObject EnemyPrefab(string name, bool undestroyable)
+    public static GameObject EnemyPrefab(string name, bool undestroyable)
     {
         var car = Host.Prefab(name, typeof(Rigidbody), typeof(Animator), typeof(AudioSource));
         car.tag = "EnemyCar"; car.layer = 9;

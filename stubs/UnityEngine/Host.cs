@@ -50,13 +50,12 @@ namespace UnityEngine
         /// <summary>Runs a builder as a scene load does: Awake and OnEnable once all fields are set.</summary>
         public static void Build(Action builder)
         {
-            int first = scene.Count;
             loading = true;
             try { builder(); }
             finally { loading = false; }
-            foreach (GameObject go in scene.Skip(first).ToList())
-                foreach (Component c in go.components.ToList())
-                    if (go.activeInHierarchy && !go.destroyed) Wake(c);
+            foreach (GameObject go in scene.ToList())
+                foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().Where(b => !b.awoken).ToList())
+                    if (go.activeInHierarchy && !go.destroyed) Wake(b);
         }
 
         public static void Reset()
