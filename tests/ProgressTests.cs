@@ -1,0 +1,165 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 10 and 11: level complete, checkpoints and ranks, power-ups and nitro.</summary>
+public class ProgressTests : SceneTest
+{
+    [Fact]
+    public void ReachingTheLevelDistanceCompletesTheLevelWithTheWonMenu()
+    {
+        DriveScript car = StartRun();
+        LevelFillScript.instance.levels[0].LevelDistance = 40;
+        Drive(1);
+        Assert.InRange(LevelFillScript.instance.fillImage.fillAmount, 0.1f, 0.9f);
+        while (!car.gameOver) Drive(0.02f);
+        Assert.True(car.gameWon);
+        Assert.Equal("Level complete!", car.lostScreenMainText.text);
+        Assert.Equal("won", PlayerPrefs.GetString("WinMenuShowOption"));
+        Assert.True(TapToPlayScript.instance.wonObject.activeInHierarchy);
+        Assert.False(TapToPlayScript.instance.lostObject.activeSelf);
+        Assert.True(GameManagerScript.instance.gameOver);
+    }
+
+    [Fact]
+    public void ACheckpointShowsItsBannerFiresCannonsThenFireworksAndAnnouncesARank()
+    {
+        DriveScript car = StartRun();
+        CheckpointScript point = null;
+        Host.Build(() =>
+        {
+            point = DefaultScene.Make<CheckpointScript>("Checkpoint");
+            point.transform.position = new Vector3(-160, 0, 0);
+            point.checkpoint = DefaultScene.Make("Flag", point.transform);
+            var trigger = DefaultScene.Make<BoxCollider>("Line", point.transform);
+            trigger.tag = "Checkpoint"; trigger.isTrigger = true; trigger.size = new Vector3(1, 4, 8);
+            point.cannons = Enumerable.Range(0, 4).Select(i => DefaultScene.Make<ParticleSystem>("Cannon" + i, point.transform).gameObject).ToArray();
+            point.fireworks = new[] { DefaultScene.Make<ParticleSystem>("Firework", point.transform).gameObject };
+            point.delay = 0.3f;
+        });
+        while (car.transform.position.x > -140) Drive(0.02f);
+        Assert.True(point.cannons[1].GetComponent<ParticleSystem>().isPlaying);
+        Assert.False(Camera.main.GetComponent<CameraMoveScript>().enabled);
+        while (car.transform.position.x > -162) Drive(0.02f);
+        Animator banner = car.checkpointPanel.GetComponent<Animator>();
+        Assert.True(banner.GetBool("checkpoint"));
+        Assert.Equal("Checkpoint: 500 m", car.checkpointPanel.GetComponentInChildren<Text>().text);
+        Assert.False(point.checkpoint.activeSelf);
+        Drive(0.7f);
+        Assert.True(point.cannons[3].GetComponent<ParticleSystem>().isPlaying);
+        Assert.True(point.fireworks[0].GetComponent<ParticleSystem>().isPlaying);
+        Assert.Equal(Camera.main.transform, point.fireworks[0].transform.parent);
+        Drive(2.6f);
+        Assert.Equal("Rank 1 unlocked!", car.checkpointPanel.GetComponentInChildren<Text>().text);
+    }
+
+    [Fact]
+    public void AtTheEndOfARunTheReachedRanksArePaid()
+    {
+        DriveScript car = StartRun();
+        car.transform.position = new Vector3(-700, 0.5f, -0.75f);
+        Assert.True(LevelManagerScript.instance.HasScoreForLevel(2));
+        Assert.False(LevelManagerScript.instance.HasScoreForLevel(3));
+        Assert.False(LevelManagerScript.instance.HasScoreForLevel(9));
+        car.reviveVideoAvailable = false;
+        car.GameOver();
+        Assert.Equal(2, PlayerPrefs.GetInt("Level"));
+        Assert.Equal(50 + 100 + 200, PlayerPrefs.GetInt("Coins", 50));
+        Assert.Equal(3, PlayerPrefs.GetInt("Gems"));
+    }
+
+    [Fact]
+    public void PowerupsUnlockByRankAndLastByShopLevel()
+    {
+        LoadDefault();
+        ShopPowerupScript shop = ShopPowerupScript.instance;
+        Assert.Equal(new[] { 0 }, shop.GetUnlockedPwrs());
+        PlayerPrefs.SetInt("Level", 2);
+        Assert.Equal(new[] { 0, 1, 2 }, shop.GetUnlockedPwrs());
+        Assert.Equal(6f, shop.GetPwrDuration("shield"));
+        PlayerPrefs.SetInt("ShopPwrLevelShield", 1);
+        Assert.Equal(9f, shop.GetPwrDuration("shield"));
+        Assert.Equal(0f, shop.GetPwrDuration("unknown"));
+    }
+
+    [Fact]
+    public void APickedUpEnergyPowerupStopsTheDrainUntilItsTimeIsUp()
+    {
+        DriveScript car = StartRun();
+        PowerupScript pickup = null;
+        Host.Build(() =>
+        {
+            pickup = DefaultScene.Make("Pickup", null, typeof(SphereCollider)).AddComponent<PowerupScript>();
+            pickup.GetComponent<SphereCollider>().isTrigger = true;
+            pickup.transform.position = new Vector3(-20, 1, -0.75f);
+            pickup.names = new[] { "energy", "magnet", "shield", "greenLights" };
+            pickup.prefabs = pickup.names.Select(n => Host.Prefab(n)).ToArray();
+            pickup.offsets = new Vector3[4];
+        });
+        Assert.Equal("energy(Clone)", pickup.transform.GetChild(0).name);
+        while (pickup.gameObject.activeSelf) Drive(0.02f);
+        Assert.Equal(new[] { "energy" }, PowerupsScript.instance.pwrNames);
+        Drive(0.1f);
+        float energy = car.myEnergy;
+        Drive(2);
+        Assert.Equal(energy, car.myEnergy);
+        Assert.Equal(Image.Type.Tiled, car.energySliderFillObject.GetComponent<Image>().type);
+        Drive(3.5f);
+        Assert.Empty(PowerupsScript.instance.pwrNames);
+        Assert.True(car.myEnergy < energy);
+    }
+
+    [Fact]
+    public void ACarPowerupBlinksFasterInItsLastSeconds()
+    {
+        LoadDefault();
+        CarPowerupScript blink = null;
+        Host.Build(() =>
+        {
+            blink = DefaultScene.Make<CarPowerupScript>("Magnet");
+            blink.gameObject.AddComponent<MeshRenderer>();
+            DefaultScene.Make("Glow", blink.transform);
+            blink.myDuration = 3;
+        });
+        MeshRenderer mesh = blink.GetComponent<MeshRenderer>();
+        Host.Seconds(0.9f);
+        Assert.True(mesh.enabled);
+        int toggles = 0;
+        bool last = mesh.enabled;
+        for (int i = 0; i < 100; i++) { Host.Frame(); if (mesh.enabled != last) toggles++; last = mesh.enabled; }
+        Assert.InRange(toggles, 4, 20);
+        Assert.Equal(mesh.enabled, blink.transform.GetChild(0).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void GatesStartNitroWithItsShieldsOnlyOnceInsaneModeIsBought()
+    {
+        DriveScript car = StartRun();
+        ScoreScript.instance.BonusGateHit(Vector3.zero);
+        Assert.False(car.instantPedal);
+        PlayerPrefs.SetInt("Coins", 1000);
+        ShopManagerScript.instance.BuyUpgrade("insane mode");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("default");
+        car = StartRun();
+        PlayerCarModelScript model = car.GetComponentInChildren<PlayerCarModelScript>();
+        float fov = Camera.main.fieldOfView;
+        ScoreScript.instance.BonusGateHit(Vector3.zero);
+        Assert.True(car.instantPedal);
+        Drive(1);
+        Assert.True(model.smallShield.GetComponent<MeshRenderer>().enabled);
+        Assert.True(model.smallTurboParticles.GetComponentInChildren<ParticleSystem>().isPlaying);
+        Assert.True(Camera.main.fieldOfView > fov + 5);
+        Assert.InRange(BonusFillScript.instance.fillImage.fillAmount, 0.5f, 0.9f);
+        ScoreScript.instance.bonusGateCount = 2;
+        ScoreScript.instance.BonusGateHit(Vector3.zero);
+        Assert.True(model.bigShield.GetComponent<MeshRenderer>().enabled);
+        Assert.False(model.smallShield.GetComponent<MeshRenderer>().enabled);
+        Drive(3.2f);
+        Assert.False(car.instantPedal);
+        Assert.Equal(0f, BonusFillScript.instance.fillImage.fillAmount);
+        Drive(0.5f);
+        Assert.False(model.bigShield.GetComponent<MeshRenderer>().enabled);
+        Assert.False(float.IsNaN(car.nowSpeed));
+    }
+}
