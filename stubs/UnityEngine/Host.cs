@@ -65,7 +65,9 @@ namespace UnityEngine
             pendingScene = null; fixedAccumulator = 0;
             PlayerPrefs.DeleteAll(); Input.Clear(); Time.Reset(); Random.InitState(1);
             SceneManagement.SceneManager.activeName = "";
-            Application.lastUrl = null; AudioListener.pause = false; Handheld.vibrations = 0;
+            Application.lastUrl = null; AudioListener.pause = false; Handheld.vibrations = 0; Social.reported.Clear();
+            I2.Loc.LocalizationManager.CurrentLanguage = "English"; GDPRPopup.current = null; Purchasing.AppStore.SetPaying(false);
+            Advertisements.Advertisement.nextResult = Advertisements.ShowResult.Finished; Advertisements.Advertisement.Banner.isShown = false;
         }
 
         /// <summary>Runs one frame: fixed steps and physics, Start, Update, Invokes and coroutines, LateUpdate, destroys.</summary>
