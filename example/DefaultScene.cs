@@ -165,6 +165,7 @@ public static class DefaultScene
         trigger.tag = "CarTrigger"; trigger.layer = 9;
         Box<BoxCollider>(trigger, new Vector3(2.2f, 1.2f, 4.4f), Vector3.zero, true);
         var shield = Make<PlayerShieldScript>("Shield", car.transform);
+        shield.gameObject.layer = 9;
         var capsule = shield.gameObject.AddComponent<CapsuleCollider>();
         capsule.isTrigger = true; capsule.radius = 0.7f; capsule.height = 2f;
 
