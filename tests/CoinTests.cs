@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>Jobs 5 and 6: coins and bonus gates.</summary>
 public class CoinTests : SceneTest
 {
-    static void DriveTo(DriveScript car, float x) { while (car.transform.position.x > x && !car.gameOver) Drive(0.02f); }
+    static void DriveTo(DriveScript car, float x) => Until(() => car.transform.position.x <= x || car.gameOver);
 
     [Fact]
     public void CoinsFromTheSpawnerArePickedAndCounted()
@@ -90,7 +90,7 @@ public class CoinTests : SceneTest
         Host.Frame();
         TextMesh number = next.GetComponentInChildren<TextMesh>();
         Assert.Equal("1", number.text);
-        while (ScoreScript.instance.bonusGateCount == 0) Drive(0.02f);
+        Until(() => ScoreScript.instance.bonusGateCount != 0);
         Assert.Equal(5, Object.FindObjectsOfType<SubcoinScript>().Length);
         Assert.Equal(100, ScoreScript.instance.displayScore);
         Assert.Equal("2", number.text);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -6,8 +7,6 @@ using Xunit;
 /// <summary>Jobs 8 and 9: crashes, the revive offer, the high score, and standing still.</summary>
 public class CrashTests : SceneTest
 {
-    static void DriveUntil(DriveScript car, System.Func<bool> done) { for (int i = 0; i < 1000 && !done(); i++) Drive(0.02f); }
-
     [Fact]
     public void ACarWithTheShieldSmashesACarInTheLane()
     {
@@ -15,7 +14,7 @@ public class CrashTests : SceneTest
         PlayerPrefs.SetInt("ShopCarSelected", 1);
         DriveScript car = StartRun();
         EnemyCarScript enemy = Spawn.Enemy(-25, 1);
-        DriveUntil(car, () => enemy.beingDestroyed);
+        Until(() => enemy.beingDestroyed);
         Drive(0.5f);
         Assert.False(car.gameOver);
         Assert.False(enemy.GetComponent<Rigidbody>().isKinematic);
@@ -23,6 +22,10 @@ public class CrashTests : SceneTest
         Assert.Single(car.killedCars);
         Assert.True(ScoreScript.instance.displayScore >= 100);
         Assert.Equal(-1f, BonusFillScript.instance.bonusValue);
+        car.reviveVideoAvailable = false;
+        car.GameOver();
+        Assert.Equal(1, PlayerPrefs.GetInt("SmashedCars"));
+        Assert.Equal((1L, "smashedCars"), Social.reported.Single());
     }
 
     [Fact]
@@ -30,7 +33,7 @@ public class CrashTests : SceneTest
     {
         DriveScript car = StartRun();
         EnemyCarScript truck = Spawn.Enemy(-25, 1, true);
-        DriveUntil(car, () => car.reviveBtnObject.activeSelf);
+        Until(() => car.reviveBtnObject.activeSelf);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(car.gameOver);
         Assert.Equal("You had a crash.", car.causeOfDeath);
@@ -41,7 +44,7 @@ public class CrashTests : SceneTest
         Assert.False(car.reviveVideoAvailable);
         Assert.False(car.reviveBtnObject.activeSelf);
         Spawn.Enemy(car.transform.position.x - 25, 1, true);
-        DriveUntil(car, () => car.gameOver);
+        Until(() => car.gameOver);
         Assert.False(car.reviveBtnObject.activeSelf);
         Assert.Equal("You had a crash.", car.lostCauseOfDeathText.text);
         Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "KillerExplosion(Clone)");
@@ -54,7 +57,7 @@ public class CrashTests : SceneTest
     {
         DriveScript car = StartRun();
         Spawn.Enemy(-25, 1, true);
-        DriveUntil(car, () => car.reviveBtnObject.activeSelf);
+        Until(() => car.reviveBtnObject.activeSelf);
         Advertisement.nextResult = ShowResult.Skipped;
         SingletonScript.instance.ShowReviveAd();
         Advertisement.nextResult = ShowResult.Finished;
@@ -87,7 +90,7 @@ public class CrashTests : SceneTest
         DriveScript car = StartRun();
         car.carNotOnLineKmhSpeed = 0;
         Animator panel = car.notDrivingPanel.GetComponent<Animator>();
-        for (int i = 0; i < 1000 && car.nowSpeed > 0.2f; i++) Host.Frame();
+        Until(() => car.nowSpeed <= 0.2f, false);
         Host.Seconds(1.5f);
         Assert.False(panel.GetBool("notDriving"));
         Host.Seconds(0.6f);

@@ -16,6 +16,7 @@ public class DriveTests : SceneTest
         Assert.True(car.nowSpeed * 3.6f > 35f);
         Assert.True(-car.transform.position.x > 20f);
         Assert.Equal((int)-car.transform.position.x + " m", car.metersPassedObject.GetComponent<Text>().text);
+        Assert.NotEqual(0f, car.GetComponentInChildren<WheelSpinScript>().transform.localEulerAngles.x);
         Assert.Empty(Host.errors);
     }
 
@@ -136,12 +137,12 @@ public class DriveTests : SceneTest
         Assert.Equal(1f, line.chargePower);
         car.touchLine = line.myLine;
         car.maxEnergy = car.myEnergy = 1000;
-        while (car.transform.position.x > line.transform.position.x - 2) Drive(0.02f);
+        Until(() => car.transform.position.x <= line.transform.position.x - 2);
         float before = car.myEnergy;
         Drive(1);
         Assert.True(car.myEnergy > before);
         Assert.True(car.validPerfectCharge);
-        while (car.transform.position.x > line.transform.position.x - 62) Drive(0.02f);
+        Until(() => car.transform.position.x <= line.transform.position.x - 62);
         Assert.Equal(200, ScoreScript.instance.displayScore);
         Assert.Equal(1.5f, ScoreScript.instance.myPerfectMultiplier);
     }
@@ -153,7 +154,7 @@ public class DriveTests : SceneTest
         GreenLineScript line = Object.FindObjectsOfType<GreenLineScript>().Single();
         line.min = 200;
         car.touchLine = line.myLine;
-        while (car.transform.position.x > line.transform.position.x - 2) Drive(0.02f);
+        Until(() => car.transform.position.x <= line.transform.position.x - 2);
         float before = car.myEnergy;
         Drive(1);
         Assert.True(car.myEnergy < before);

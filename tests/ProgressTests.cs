@@ -13,7 +13,7 @@ public class ProgressTests : SceneTest
         LevelFillScript.instance.levels[0].LevelDistance = 40;
         Drive(1);
         Assert.InRange(LevelFillScript.instance.fillImage.fillAmount, 0.1f, 0.9f);
-        while (!car.gameOver) Drive(0.02f);
+        Until(() => car.gameOver);
         Assert.True(car.gameWon);
         Assert.Equal("Level complete!", car.lostScreenMainText.text);
         Assert.Equal("won", PlayerPrefs.GetString("WinMenuShowOption"));
@@ -38,10 +38,10 @@ public class ProgressTests : SceneTest
             point.fireworks = new[] { DefaultScene.Make<ParticleSystem>("Firework", point.transform).gameObject };
             point.delay = 0.3f;
         });
-        while (car.transform.position.x > -140) Drive(0.02f);
+        Until(() => car.transform.position.x <= -140);
         Assert.True(point.cannons[1].GetComponent<ParticleSystem>().isPlaying);
         Assert.False(Camera.main.GetComponent<CameraMoveScript>().enabled);
-        while (car.transform.position.x > -162) Drive(0.02f);
+        Until(() => car.transform.position.x <= -162);
         Animator banner = car.checkpointPanel.GetComponent<Animator>();
         Assert.True(banner.GetBool("checkpoint"));
         Assert.Equal("Checkpoint: 500 m", car.checkpointPanel.GetComponentInChildren<Text>().text);
@@ -67,6 +67,9 @@ public class ProgressTests : SceneTest
         Assert.Equal(2, PlayerPrefs.GetInt("Level"));
         Assert.Equal(50 + 100 + 200, PlayerPrefs.GetInt("Coins", 50));
         Assert.Equal(3, PlayerPrefs.GetInt("Gems"));
+        PlayerPrefs.SetInt("Level", 7);
+        LoadDefault();
+        Assert.Same(LevelFillScript.instance.levels.Last(), LevelFillScript.instance.NowLevel());
     }
 
     [Fact]
@@ -81,6 +84,13 @@ public class ProgressTests : SceneTest
         PlayerPrefs.SetInt("ShopPwrLevelShield", 1);
         Assert.Equal(9f, shop.GetPwrDuration("shield"));
         Assert.Equal(0f, shop.GetPwrDuration("unknown"));
+        PowerupsScript.instance.PickedUpPowerup("magnet", 1);
+        Host.Seconds(0.8f);
+        PowerupsScript.instance.PickedUpPowerup("magnet", 1);
+        Host.Seconds(0.5f);
+        Assert.Equal(new[] { "magnet" }, PowerupsScript.instance.pwrNames);
+        Host.Seconds(0.6f);
+        Assert.Empty(PowerupsScript.instance.pwrNames);
     }
 
     [Fact]
@@ -98,7 +108,7 @@ public class ProgressTests : SceneTest
             pickup.offsets = new Vector3[4];
         });
         Assert.Equal("energy(Clone)", pickup.transform.GetChild(0).name);
-        while (pickup.gameObject.activeSelf) Drive(0.02f);
+        Until(() => !pickup.gameObject.activeSelf);
         Assert.Equal(new[] { "energy" }, PowerupsScript.instance.pwrNames);
         Drive(0.1f);
         float energy = car.myEnergy;
@@ -161,5 +171,60 @@ public class ProgressTests : SceneTest
         Drive(0.5f);
         Assert.False(model.bigShield.GetComponent<MeshRenderer>().enabled);
         Assert.False(float.IsNaN(car.nowSpeed));
+    }
+}
+
+/// <summary>The score's rules: full speed once per arming, perfect stops and dangerous rides at crossroads.</summary>
+public class ScoreTests : SceneTest
+{
+    [Fact]
+    public void FullSpeedScoresOnceUntilTheCarSlowsAgain()
+    {
+        DriveScript car = StartRun();
+        foreach (var spawner in Object.FindObjectsOfType<SpawnEnemiesOnRoadScript>()) spawner.enabled = false;
+        Until(() => car.nowSpeed >= car.totalMaxSpeed - 1);
+        Assert.Equal(0, ScoreScript.instance.displayScore);
+        car.carNotOnLineKmhSpeed = 0;
+        Until(() => car.fullSpeedValid, false);
+        car.carNotOnLineKmhSpeed = 30;
+        Until(() => car.nowSpeed >= car.totalMaxSpeed - 1);
+        Assert.Equal(50, ScoreScript.instance.displayScore);
+        Drive(2);
+        Assert.Equal(50, ScoreScript.instance.displayScore);
+    }
+
+    [Fact]
+    public void StoppingAtACrossroadIsPerfectAndCrossingOnRedIsDangerous()
+    {
+        DriveScript car = StartRun();
+        CrossroadScript cross = null;
+        Host.Build(() =>
+        {
+            cross = DefaultScene.Make<CrossroadScript>("Crossroad");
+            cross.transform.position = new Vector3(-30, 0, 0);
+            cross.mySafeZone = DefaultScene.Make<CrossroadSafePassZoneScript>("Zone", cross.transform);
+            var stop = DefaultScene.Make<BoxCollider>("Stop", cross.transform);
+            stop.tag = "CrossroadTrigger"; stop.gameObject.layer = 13; stop.isTrigger = true; stop.size = new Vector3(6, 4, 8);
+            var exit = DefaultScene.Make<BoxCollider>("Exit", cross.transform);
+            exit.tag = "CrossroadTriggerExit"; exit.gameObject.layer = 13; exit.isTrigger = true; exit.size = new Vector3(1, 4, 8);
+            exit.transform.localPosition = new Vector3(-10, 0, 0);
+        });
+        cross.carsCanGo = true;
+        Until(() => car.perfectStopValid);
+        Assert.False(car.crossroadRedOnStart);
+        car.carNotOnLineKmhSpeed = 0;
+        car.nowSpeed = 0.5f;
+        Host.Frames(3);
+        Assert.Equal(200, ScoreScript.instance.displayScore);
+        Assert.Equal(1.5f, ScoreScript.instance.myPerfectMultiplier);
+        car.carNotOnLineKmhSpeed = 30;
+        Host.Seconds(3);
+        Assert.Equal(200, ScoreScript.instance.displayScore);
+
+        cross.transform.position = new Vector3(car.transform.position.x - 20, 0, 0);
+        cross.trafficGreen = true;
+        Host.Seconds(4);
+        Assert.True(car.crossroadRedOnStart);
+        Assert.Equal(200 + 150 * 1.5f, ScoreScript.instance.displayScore);
     }
 }

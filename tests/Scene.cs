@@ -32,6 +32,17 @@ public abstract class SceneTest : IDisposable
         return car;
     }
 
+    /// <summary>Runs frames, with the pedal held when asked, until done; fails after 3000 frames.</summary>
+    protected static void Until(Func<bool> done, bool pedal = true)
+    {
+        for (int i = 0; !done(); i++)
+        {
+            Assert.True(i < 3000, "not reached within 3000 frames");
+            if (pedal) Input.Press(KeyCode.UpArrow);
+            Host.Frame();
+        }
+    }
+
     protected static void Drive(float seconds)
     {
         float end = Time.unscaledTime + seconds;

@@ -55,7 +55,7 @@ public class ShopTests : SceneTest
         Assert.Equal("40 kWh", batteryValue.nextLevelText.text);
         Assert.Equal("100", batteryValue.buttonCostText.text);
         Assert.Equal("NOT ACTIVE", recupValue.GetComponent<Text>().text);
-        Assert.Equal("recuperation (0/1)", $"recuperation ({ShopManagerScript.instance.GetLevel(-1, "recuperation")}/{ShopManagerScript.instance.GetMaxLevel(-1, "recuperation") - 1})");
+        Assert.Equal(2, ShopManagerScript.instance.GetMaxLevel(-1, "recuperation"));
         ShopManagerScript.instance.BuyUpgrade("battery");
         ShopManagerScript.instance.BuyUpgrade("battery");
         Assert.Equal(50, PlayerPrefs.GetInt("Coins"));
@@ -92,7 +92,12 @@ public class ShopTests : SceneTest
         Assert.False(card.lockedText.activeSelf);
         Assert.Same(card.myUnlockedSprite, card.GetComponent<Image>().sprite);
         Assert.Equal(1, PlayerPrefs.GetInt("ShopCarSelected"));
-        Assert.Equal(90f, PlayerPrefs.GetFloat("CarStatsMaxSpeed") + 20);
+        Assert.Equal(70f, PlayerPrefs.GetFloat("CarStatsMaxSpeed"));
+        ShopManagerScript.instance.OpenShop(false);
+        SceneManager.LoadScene("default");
+        DriveScript car = StartRun();
+        Assert.Equal(1, PlayerCarModelScript.carSelected);
+        Assert.Equal(40f, car.maxEnergy);
     }
 
     [Fact]

@@ -10,7 +10,7 @@ public class TrafficTests : SceneTest
     {
         DriveScript car = StartRun();
         Assert.Empty(GameObject.FindGameObjectsWithTag("EnemyCar"));
-        while (car.transform.position.x > -45) Drive(0.02f);
+        Until(() => car.transform.position.x <= -45);
         EnemyCarScript enemy = Object.FindObjectsOfType<EnemyCarScript>().Single();
         Assert.InRange(enemy.transform.position.x, -300f, -240f);
         Assert.Equal(GameManagerScript.instance.GetLineZ(enemy.line), enemy.transform.position.z, 2);
@@ -169,7 +169,7 @@ public class TrafficTests : SceneTest
     {
         DriveScript car = StartRun();
         EnemyCarScript enemy = Spawn.Enemy(-15, 3);
-        while (car.transform.position.x > -60) Drive(0.02f);
+        Until(() => car.transform.position.x <= -60);
         Host.Frames(100);
         Assert.False(enemy);
     }

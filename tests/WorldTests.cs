@@ -89,7 +89,7 @@ public class WorldTests : SceneTest
             oil.tag = "Oil"; oil.isTrigger = true; oil.size = new Vector3(1, 1, 1.4f);
             oil.transform.position = new Vector3(-15, 0.5f, -0.75f);
         });
-        while (!car.onOil) Host.Frame();
+        Until(() => car.onOil, false);
         PathDrawerScript path = car.GetComponent<PathDrawerScript>();
         Host.Seconds(0.5f);
         Assert.True(path.drawPath);
@@ -153,7 +153,7 @@ public class WorldTests : SceneTest
             zone.tag = "ConstructionArea"; zone.isTrigger = true; zone.size = new Vector3(10, 2, 8);
             zone.transform.position = new Vector3(-20, 0.5f, 0);
         });
-        while (!car.isInConstruction) Drive(0.02f);
+        Until(() => car.isInConstruction);
         Assert.True(car.leftLightMesh.enabled && car.rightLightMesh.enabled);
         Drive(2);
         Assert.False(car.isInConstruction);
@@ -169,7 +169,7 @@ public class WorldTests : SceneTest
         chain.prefab = prefab; chain.myName = "Oil"; chain.densityStart = 0.5f; chain.orderInSpawn = 3;
         OnroadObjectsScript first = Object.Instantiate(prefab, new Vector3(-40, 0, 0), Quaternion.identity).GetComponent<OnroadObjectsScript>();
         first.name = "Oil";
-        while (!first.spawnedNext) Host.Frame();
+        Until(() => first.spawnedNext, false);
         GameObject[] pieces = Object.FindObjectsOfType<OnroadObjectsScript>().Select(o => o.gameObject).ToArray();
         Assert.Equal(2, pieces.Length);
         float gap = pieces[0].transform.position.x - pieces[1].transform.position.x;
