@@ -7,8 +7,7 @@ using UnityEngine;
 public static class AppLovin
 {
     static string listener;
-    public static bool initialized;
-    public static void InitializeSdk() => initialized = true;
+    public static void InitializeSdk() { }
     public static void SetUnityAdListener(string objectName) => listener = objectName;
     public static void LoadRewardedInterstitial() => Send("LOADEDREWARDED");
     public static void PreloadInterstitial() => Send("LOADEDINTER");

@@ -17,9 +17,8 @@ namespace GameAnalyticsSDK
 
     public static class GameAnalytics
     {
-        public static bool initialized;
         public static readonly List<(GAProgressionStatus status, string progression)> events = new List<(GAProgressionStatus, string)>();
-        public static void Initialize() => initialized = true;
+        public static void Initialize() { }
         public static void NewProgressionEvent(GAProgressionStatus status, string progression) => events.Add((status, progression));
     }
 }

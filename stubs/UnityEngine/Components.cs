@@ -62,7 +62,6 @@ namespace UnityEngine
         Vector3[] points = new Vector3[0];
         public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public void SetPositions(Vector3[] p) { Array.Copy(p, points, Math.Min(p.Length, points.Length)); }
-        public Vector3 GetPosition(int i) => points[i];
     }
 
     public class TextMesh : Component
@@ -94,7 +93,6 @@ namespace UnityEngine
         public bool isPlaying;
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip c, float volumeScale = 1f) => oneShots.Add(c);
     }
 

@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -157,7 +156,6 @@ namespace UnityEngine
         public void InvokeRepeating(string method, float time, float repeat) => Host.invokes.Add(new Host.Pending { target = this, method = method, at = Time.time + time, repeat = repeat });
         public void CancelInvoke() => Host.invokes.RemoveAll(p => p.target == (object)this && p.method != null);
         public void CancelInvoke(string method) => Host.invokes.RemoveAll(p => p.target == (object)this && p.method == method);
-        public bool IsInvoking(string method) => Host.invokes.Any(p => p.target == (object)this && p.method == method);
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var p = new Host.Pending { target = this, routine = routine, at = Time.time };
@@ -165,7 +163,6 @@ namespace UnityEngine
             Host.Advance(p);
             return new Coroutine();
         }
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Coroutine { }
@@ -228,7 +225,6 @@ namespace UnityEngine
             set => localEuler = Quaternion.Wrap(parentT == null ? value : value - parentT.eulerAngles);
         }
         public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
-        public Quaternion localRotation { get => Quaternion.Euler(localEuler); set => localEuler = value.eulerAngles; }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;

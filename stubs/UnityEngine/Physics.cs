@@ -78,16 +78,13 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider.attachedRigidbody ? collider.attachedRigidbody.gameObject : collider.gameObject;
         public Transform transform => gameObject.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
     }
 
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
         public Collider collider;
         public Transform transform => collider == null ? null : collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform;
-        public Rigidbody rigidbody => collider == null ? null : collider.attachedRigidbody;
     }
 
     public static class Physics
@@ -181,11 +178,10 @@ namespace UnityEngine
                 }
                 if (miss || t0 < 0 || t0 > maxDistance || t0 >= best) continue;
                 best = t0;
-                hitInfo = new RaycastHit { point = origin + direction * t0, distance = t0, collider = c };
+                hitInfo = new RaycastHit { point = origin + direction * t0, collider = c };
             }
             return hitInfo.collider != null;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Raycast(origin, direction, out hitInfo, maxDistance, ~0);
     }
 }

@@ -37,44 +37,40 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => values[key] = value;
         public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
-        public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteAll() => values.Clear();
         public static void Save() { }
     }
 
-    public enum KeyCode { None, LeftArrow, RightArrow, UpArrow, DownArrow, RightShift, Keypad0, Escape, Space }
+    public enum KeyCode { None, LeftArrow, RightArrow, UpArrow, DownArrow, RightShift, Keypad0, Escape }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
         public Vector2 position;
         public TouchPhase phase;
-        public int fingerId;
     }
 
     /// <summary>Input as the host sets it: Press/Release keys, touches and the mouse, cleared of one-frame events after each frame.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly bool[] mouse = new bool[3], mouseDown = new bool[3];
         public static Touch[] touches = new Touch[0];
         public static Vector3 mousePosition;
-        public static int touchCount => touches.Length;
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => up.Contains(k);
-        public static bool GetKey(KeyCode k) => held.Contains(k);
         public static Touch GetTouch(int i) => touches[i];
         public static bool GetMouseButton(int b) => mouse[b];
         public static bool GetMouseButtonDown(int b) => mouseDown[b];
 
-        public static void Press(KeyCode k) { held.Add(k); down.Add(k); }
-        public static void Release(KeyCode k) { held.Remove(k); up.Add(k); }
+        public static void Press(KeyCode k) => down.Add(k);
+        public static void Release(KeyCode k) => up.Add(k);
         public static void SetMouse(bool pressed, Vector3 position)
         {
             mouseDown[0] = pressed && !mouse[0]; mouse[0] = pressed; mousePosition = position;
         }
         internal static void EndFrame() { down.Clear(); up.Clear(); mouseDown[0] = false; }
-        internal static void Clear() { held.Clear(); EndFrame(); mouse[0] = false; touches = new Touch[0]; mousePosition = Vector3.zero; }
+        internal static void Clear() { EndFrame(); mouse[0] = false; touches = new Touch[0]; mousePosition = Vector3.zero; }
     }
 
     public static class Screen
@@ -82,7 +78,7 @@ namespace UnityEngine
         public static int width = 1080, height = 1920;
     }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, LinuxPlayer }
+    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor }
 
     public static class Application
     {
