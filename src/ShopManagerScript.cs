@@ -58,9 +58,25 @@ public class ShopManagerScript : MonoBehaviour
         return carId == 0 || PlayerPrefs.GetInt("ShopCarUnlocked" + carId) == 1;
     }
 
+    string LevelKey(int carId, string upgrade)
+    {
+        return "ShopCarLevel" + GetCar(carId).carId + upgrade;
+    }
+
     public int GetLevel(int carId, string upgrade)
     {
-        return PlayerPrefs.GetInt("ShopCarLevel" + GetCar(carId).carId + upgrade);
+        return PlayerPrefs.GetInt(LevelKey(carId, upgrade));
+    }
+
+    /// <summary>
+    /// Pays the price from the saved coins, when they are enough.
+    /// </summary>
+    bool Pay(int price)
+    {
+        int coins = PlayerPrefs.GetInt("Coins", 50);
+        if (price > coins) return false;
+        PlayerPrefs.SetInt("Coins", coins - price);
+        return true;
     }
 
     /// <summary>
@@ -112,11 +128,9 @@ public class ShopManagerScript : MonoBehaviour
     /// </summary>
     public void BuyUpgrade(string upgrade)
     {
-        if (!IsUnlocked(nowCar) || GetLevel(-1, upgrade) + 1 >= GetMaxLevel(-1, upgrade)) return;
-        int price = GetNextPrice(upgrade);
-        if (price > PlayerPrefs.GetInt("Coins", 50)) return;
-        PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins", 50) - price);
-        PlayerPrefs.SetInt("ShopCarLevel" + GetCar(-1).carId + upgrade, GetLevel(-1, upgrade) + 1);
+        int next = GetLevel(-1, upgrade) + 1;
+        if (!IsUnlocked(nowCar) || next >= GetMaxLevel(-1, upgrade) || !Pay(GetNextPrice(upgrade))) return;
+        PlayerPrefs.SetInt(LevelKey(-1, upgrade), next);
         UpdateStats();
     }
 
@@ -125,9 +139,7 @@ public class ShopManagerScript : MonoBehaviour
     /// </summary>
     public void BuyCar()
     {
-        int price = GetCar(-1).carCost;
-        if (IsUnlocked(nowCar) || price > PlayerPrefs.GetInt("Coins", 50)) return;
-        PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins", 50) - price);
+        if (IsUnlocked(nowCar) || !Pay(GetCar(-1).carCost)) return;
         PlayerPrefs.SetInt("ShopCarUnlocked" + nowCar, 1);
         PlayerPrefs.SetInt("ShopCarSelected", nowCar);
         UpdateStats();
