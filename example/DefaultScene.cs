@@ -248,7 +248,7 @@ public static class DefaultScene
         var car = Host.Prefab(name, typeof(Rigidbody), typeof(Animator), typeof(AudioSource));
         car.tag = "EnemyCar"; car.layer = 9;
         var rb = car.GetComponent<Rigidbody>();
-        rb.isKinematic = true; rb.useGravity = false; rb.mass = 1000;
+        rb.useGravity = false; rb.mass = 1000;
         Box<BoxCollider>(car, new Vector3(1.2f, 1.4f, 3.8f), new Vector3(0, 0.6f, 0));
         Make("Model", car.transform).SetActive(false);
         var e = car.AddComponent<EnemyCarScript>();

@@ -48,7 +48,7 @@ public static class Program
 
     static int dragFrames;
 
-    /// <summary>Drags a finger (the mouse) one lane toward the green line, or off a lane where a car stands ahead.</summary>
+    /// <summary>Drags a finger (the mouse) one lane toward the green line, or off a lane with a car close ahead.</summary>
     static void Steer(DriveScript car)
     {
         if (dragFrames > 0) { dragFrames--; if (dragFrames == 0) Input.SetMouse(false, Input.mousePosition); return; }

@@ -269,10 +269,10 @@ public class EnemyCarScript : MonoBehaviour {
         if (!beingDestroyed){
             
             Vector3 targetVelocity = veloc;
-            // Force is ten times the velocity difference, as a velocity change, so the body
-            // quickly reaches the speed set in Update.
+            // Accelerates at ten times the velocity difference a second, so the body
+            // reaches the speed set in Update in about a tenth of a second.
             Vector3 velocityChange = (targetVelocity - rb.velocity) * 10;
-            rb.AddForce(velocityChange, ForceMode.VelocityChange);
+            rb.AddForce(velocityChange, ForceMode.Acceleration);
             myActualSpeed = rb.velocity.magnitude;
         }
     }

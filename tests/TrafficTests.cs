@@ -16,6 +16,9 @@ public class TrafficTests : SceneTest
         Assert.Equal(GameManagerScript.instance.GetLineZ(enemy.line), enemy.transform.position.z, 2);
         Assert.InRange(enemy.mySpeed, enemy.minSpeed, enemy.maxSpeed);
         Assert.Equal(0.7f * 60 / 3.6f, enemy.maxSpeed, 2);
+        float x = enemy.transform.position.x;
+        Host.Seconds(1);
+        Assert.Equal(x - enemy.mySpeed, enemy.transform.position.x, 0.5f);
     }
 
     [Fact]
@@ -169,7 +172,7 @@ public class TrafficTests : SceneTest
     {
         DriveScript car = StartRun();
         EnemyCarScript enemy = Spawn.Enemy(-15, 3);
-        Until(() => car.transform.position.x <= -60);
+        Until(() => car.transform.position.x <= enemy.transform.position.x - 45);
         Host.Frames(100);
         Assert.False(enemy);
     }

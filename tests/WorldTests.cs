@@ -208,6 +208,7 @@ public class WorldTests : SceneTest
             start = DefaultScene.Make("Start", null, typeof(TextMesh)).AddComponent<StartingSignScript>();
             menuCar = Object.Instantiate(Object.FindObjectsOfType<SpawnEnemiesOnRoadScript>()[0].enemies[0], new Vector3(50, 0.5f, 0), Quaternion.identity).AddComponent<CarMainMenuScript>();
             menuCar.lineCount = 4; menuCar.maxX = 51; menuCar.moveX = 0.5f;
+            menuCar.GetComponent<Rigidbody>().isKinematic = true; // moved by its transform alone
         });
         Host.Frame();
         Assert.Equal(new Vector3(-30, 2, 3), placed.transform.position);
@@ -219,6 +220,8 @@ public class WorldTests : SceneTest
         Assert.Equal(51f, menuCar.transform.position.x, 1);
 
         EnemyCarScript passing = Spawn.Enemy(-300, 2);
+        Host.Frame();
+        passing.minSpeed = passing.maxSpeed = 1; // after its Start: still under the barrier a second later
         Host.Seconds(1);
         Assert.True(bridge.goingUp);
         Assert.True(bridge.transform.position.y > 4);
