@@ -27,6 +27,8 @@ public class ShopManagerScript : MonoBehaviour
             carLastMaterials[i] = cars[i].material;
         }
         nowCar = PlayerPrefs.GetInt("ShopCarSelected");
+        // Every player owns the starting car; the upgrade buttons read this key.
+        PlayerPrefs.SetInt("ShopCarUnlocked0", 1);
     }
 
     void Start()
@@ -135,11 +137,11 @@ public class ShopManagerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlocks and selects the car on show, when affordable.
+    /// Unlocks and selects the car on show, when affordable; an in-app car is not sold for coins.
     /// </summary>
     public void BuyCar()
     {
-        if (IsUnlocked(nowCar) || !Pay(GetCar(-1).carCost)) return;
+        if (IsUnlocked(nowCar) || GetCar(-1).iapCar || !Pay(GetCar(-1).carCost)) return;
         PlayerPrefs.SetInt("ShopCarUnlocked" + nowCar, 1);
         PlayerPrefs.SetInt("ShopCarSelected", nowCar);
         UpdateStats();

@@ -56,6 +56,7 @@ public class ShopTests : SceneTest
         Assert.Equal("100", batteryValue.buttonCostText.text);
         Assert.Equal("NOT ACTIVE", recupValue.GetComponent<Text>().text);
         Assert.Equal(2, ShopManagerScript.instance.GetMaxLevel(-1, "recuperation"));
+        Assert.True(batteryValue.myButton.interactable);
         ShopManagerScript.instance.BuyUpgrade("battery");
         ShopManagerScript.instance.BuyUpgrade("battery");
         Assert.Equal(50, PlayerPrefs.GetInt("Coins"));
@@ -87,6 +88,11 @@ public class ShopTests : SceneTest
         PlayerPrefs.SetInt("Coins", 600);
         ShopManagerScript.instance.UpdateStats();
         Assert.True(card.vykricnikImg.activeSelf);
+        ShopManagerScript.instance.cars[1].iapCar = true;
+        ShopManagerScript.instance.BuyCar();
+        Assert.Equal(600, PlayerPrefs.GetInt("Coins"));
+        Assert.True(card.lockedText.activeSelf);
+        ShopManagerScript.instance.cars[1].iapCar = false;
         ShopManagerScript.instance.BuyCar();
         Assert.Equal(100, PlayerPrefs.GetInt("Coins"));
         Assert.False(card.lockedText.activeSelf);
@@ -149,9 +155,18 @@ public class ShopTests : SceneTest
     {
         LoadDefault();
         ShopTutorialScript tut = null;
-        Host.Build(() => tut = DefaultScene.Make<ShopTutorialScript>("Tutorial"));
+        ShopItemValueScript insaneValue = null;
+        Host.Build(() =>
+        {
+            tut = DefaultScene.Make<ShopTutorialScript>("Tutorial");
+            insaneValue = Row("insane mode", "s");
+            recupValue = Row("recuperation", "kW");
+        });
         Host.Frame();
+        ShopManagerScript.instance.OpenShop(true);
         Assert.Equal("insane", PlayerPrefs.GetString("TutArrowStage"));
+        Assert.True(insaneValue.myButton.interactable);
+        Assert.False(recupValue.myButton.interactable);
         tut.Buy("Recuperation");
         Assert.Equal("buyInsane", PlayerPrefs.GetString("ShopTutStage"));
         tut.Buy("InsaneMode");
@@ -161,9 +176,15 @@ public class ShopTests : SceneTest
         Assert.Equal("buyRecup", PlayerPrefs.GetString("ShopTutStage"));
 
         LoadDefault();
-        Host.Build(() => tut = DefaultScene.Make<ShopTutorialScript>("Tutorial"));
+        Host.Build(() =>
+        {
+            tut = DefaultScene.Make<ShopTutorialScript>("Tutorial");
+            recupValue = Row("recuperation", "kW");
+        });
         Host.Frame();
+        ShopManagerScript.instance.OpenShop(true);
         Assert.Equal("recup", PlayerPrefs.GetString("TutArrowStage"));
+        Assert.True(recupValue.myButton.interactable);
         tut.Buy("Recuperation");
         Assert.Equal(1, PlayerPrefs.GetInt("BoughtRecuperation"));
         Assert.Equal(0, PlayerPrefs.GetInt("tutorialPlayed"));
