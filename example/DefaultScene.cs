@@ -38,7 +38,7 @@ public static class DefaultScene
         gm.lineCount = 4; gm.lineSize = 1.5f;
         var fill = manager.AddComponent<LevelFillScript>();
         for (int i = 0; i < 3; i++)
-            fill.levels.Add(new LevelStats { LevelDistance = 1500 + 500 * i, ScoreMultiplier = 1 + i, EnemyCountMultiplier = 1, EnemySpeedMultiplier = 1 });
+            fill.levels.Add(new LevelStats { LevelDistance = 400 + 100 * i, ScoreMultiplier = 1 + i, EnemyCountMultiplier = 1, EnemySpeedMultiplier = 1 });
         var ranks = manager.AddComponent<LevelManagerScript>();
         for (int i = 0; i < 4; i++)
             ranks.levels.Add(new Level { Name = "Rank " + i, Meters = 150 * i * i, Rewards = new List<Reward> { new Reward { Name = "Coins", Amount = 100 * i }, new Reward { Name = "Gems", Amount = i } }, Unlocks = new List<Unlock>() });
