@@ -57,7 +57,7 @@ public class ShopManagerScript : MonoBehaviour
 
     bool IsUnlocked(int carId)
     {
-        return carId == 0 || PlayerPrefs.GetInt("ShopCarUnlocked" + carId) == 1;
+        return PlayerPrefs.GetInt("ShopCarUnlocked" + carId) == 1;
     }
 
     string LevelKey(int carId, string upgrade)
