@@ -84,7 +84,7 @@ public static class DefaultScene
             var spawner = road.AddComponent<SpawnEnemiesOnRoadScript>();
             spawner.enemies = new[] { enemy }; spawner.undestroyableEnemies = new[] { truck }; spawner.opposingEnemies = new GameObject[0];
             spawner.linesCount = 4; spawner.offsetY = 0.5f; spawner.enemyCarDistance = 30;
-            spawner.minEnemiesCount = spawner.maxEnemiesCount = i < 4 ? 0 : 1;
+            spawner.minEnemiesCount = spawner.maxEnemiesCount = i < 1 ? 0 : 1;
             if (i == 0)
             {
                 var coins = Make<SpawnMultipleCoinsScript>("Coins", road.transform);

@@ -29,6 +29,21 @@ public class CrashTests : SceneTest
     }
 
     [Fact]
+    public void ARunSteeredIntoTheScenesTrafficEndsInACrashBeforeTheEnergyRunsOut()
+    {
+        DriveScript car = StartRun();
+        Until(() =>
+        {
+            EnemyCarScript next = Object.FindObjectsOfType<EnemyCarScript>().Where(e => e.transform.position.x < car.transform.position.x)
+                .OrderByDescending(e => e.transform.position.x).First();
+            if (next.line != car.line) Input.Press(next.line < car.line ? KeyCode.LeftArrow : KeyCode.RightArrow);
+            return car.reviveBtnObject.activeSelf || car.gameOver;
+        });
+        Assert.Equal("You had a crash.", car.causeOfDeath);
+        Assert.True(-car.transform.position.x < 300);
+    }
+
+    [Fact]
     public void AnUndestroyableCarCrashesTheRunAndTheReviveOfferRevives()
     {
         DriveScript car = StartRun();

@@ -62,4 +62,10 @@ public static class Spawn
         e.MyStart();
         return e;
     }
+
+    /// <summary>Removes the cars that the scene's spawners placed, for tests that place their own.</summary>
+    public static void ClearTraffic()
+    {
+        foreach (EnemyCarScript e in Object.FindObjectsOfType<EnemyCarScript>()) Object.DestroyImmediate(e.gameObject);
+    }
 }

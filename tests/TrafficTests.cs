@@ -9,9 +9,11 @@ public class TrafficTests : SceneTest
     public void RoadSpawnersPutCarsOnLanesOfTheirBlockOnceTheCarNears()
     {
         DriveScript car = StartRun();
-        Assert.Empty(GameObject.FindGameObjectsWithTag("EnemyCar"));
+        string[] Roads() => Object.FindObjectsOfType<EnemyCarScript>().Select(e => e.myParentRoad.name).OrderBy(n => n).ToArray();
+        Assert.Equal(new[] { "Road1", "Road2", "Road3" }, Roads());
         Until(() => car.transform.position.x <= -45);
-        EnemyCarScript enemy = Object.FindObjectsOfType<EnemyCarScript>().Single();
+        Assert.Equal(new[] { "Road1", "Road2", "Road3", "Road4" }, Roads());
+        EnemyCarScript enemy = Object.FindObjectsOfType<EnemyCarScript>().Single(e => e.myParentRoad.name == "Road4");
         Assert.InRange(enemy.transform.position.x, -300f, -240f);
         Assert.Equal(GameManagerScript.instance.GetLineZ(enemy.line), enemy.transform.position.z, 2);
         Assert.InRange(enemy.mySpeed, enemy.minSpeed, enemy.maxSpeed);
@@ -25,10 +27,11 @@ public class TrafficTests : SceneTest
     public void ACarBlockedAheadChangesLane()
     {
         StartRun();
+        Spawn.ClearTraffic();
         EnemyCarScript enemy = Spawn.Enemy(-100, 1);
         Host.Frames(5);
         Assert.True(enemy.mySpeed > 0);
-        Spawn.Enemy(-105, 1);
+        Spawn.Enemy(-107, 1).mySpeed = enemy.mySpeed;
         Host.Seconds(1.5f);
         Assert.NotEqual(1, enemy.line);
         Assert.Equal(GameManagerScript.instance.GetLineZ(enemy.line), enemy.transform.position.z, 1);
@@ -78,7 +81,7 @@ public class TrafficTests : SceneTest
             road.tag = "Road"; road.layer = 11;
             road.transform.position = new Vector3(-1000, 0, 0);
             var box = road.AddComponent<BoxCollider>();
-            box.size = new Vector3(20, 1, 200); box.center = new Vector3(0, -0.5f, 0);
+            box.size = new Vector3(20, 1, 200); box.center = new Vector3(-10, -0.5f, 0);
             road.AddComponent<BlokInfoScript>().length = 20;
             cross = road.AddComponent<CrossroadScript>();
             cross.spawnCars = cars > 0; cross.minCarsCount = cross.maxCarsCount = cars;

@@ -265,6 +265,7 @@ public class WorldTests : SceneTest
         Assert.Equal("unknown", gm.GetGroundType(new Vector3(-5000, 0, 0)));
         GreenLineScript line = Object.FindObjectsOfType<GreenLineScript>()[0];
         Assert.Equal("GreenArea", gm.GetGroundType(line.transform.position + new Vector3(-10, 0, 0)));
+        Spawn.ClearTraffic();
         Assert.Null(gm.GetClosestEnemy(Vector3.zero));
         Assert.Equal(float.MaxValue, gm.GetClosestEnemyDistance(Vector3.zero));
         EnemyCarScript near = Spawn.Enemy(-50, 0), far = Spawn.Enemy(-90, 3);
