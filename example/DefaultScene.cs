@@ -213,6 +213,13 @@ public static class DefaultScene
         model.bigShield = Make<ShieldMeshScript>("BigShield", model.transform);
         model.smallShield.gameObject.AddComponent<MeshRenderer>();
         model.bigShield.gameObject.AddComponent<MeshRenderer>();
+        // One hidden model per power-up, with a child that blinks with it.
+        foreach (string name in new[] { "energy", "magnet", "shield", "greenLights" })
+        {
+            var pwrModel = Make(name, car.transform, typeof(MeshRenderer), typeof(CarPowerupScript));
+            Make("Glow", pwrModel.transform);
+            pwrModel.SetActive(false);
+        }
 
         // HUD and the end-of-run panel.
         d.metersPassedObject = Make("Meters", canvas, typeof(Text));

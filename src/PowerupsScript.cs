@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The power-ups running on the car, each until its time is up.
+/// The power-ups running on the car, each until its time is up, with their models: the car's
+/// children named as the power-ups.
 /// </summary>
 public class PowerupsScript : MonoBehaviour
 {
@@ -10,10 +11,16 @@ public class PowerupsScript : MonoBehaviour
 
     public List<string> pwrNames;
     private List<float> pwrEndTimes = new List<float>();
+    private Transform car;
 
     void Awake()
     {
         instance = this;
+    }
+
+    void Start()
+    {
+        car = GameObject.FindGameObjectWithTag("Car").transform;
     }
 
     void Update()
@@ -22,6 +29,7 @@ public class PowerupsScript : MonoBehaviour
         {
             if (Time.time >= pwrEndTimes[i])
             {
+                car.Find(pwrNames[i]).gameObject.SetActive(false);
                 pwrNames.RemoveAt(i);
                 pwrEndTimes.RemoveAt(i);
             }
@@ -29,10 +37,16 @@ public class PowerupsScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs the power-up for the given seconds; picking it up again restarts its time.
+    /// Runs the power-up for the given seconds and shows its model whole; picking it up again
+    /// restarts its time.
     /// </summary>
     public void PickedUpPowerup(string name, float seconds)
     {
+        CarPowerupScript model = car.Find(name).GetComponent<CarPowerupScript>();
+        model.gameObject.SetActive(true);
+        model.GetComponent<MeshRenderer>().enabled = true;
+        model.transform.GetChild(0).gameObject.SetActive(true);
+        model.myDuration = seconds;
         int i = pwrNames.IndexOf(name);
         if (i >= 0)
         {

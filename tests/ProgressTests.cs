@@ -110,6 +110,8 @@ public class ProgressTests : SceneTest
         Assert.Equal("energy(Clone)", pickup.transform.GetChild(0).name);
         Until(() => !pickup.gameObject.activeSelf);
         Assert.Equal(new[] { "energy" }, PowerupsScript.instance.pwrNames);
+        GameObject model = car.transform.Find("energy").gameObject;
+        Assert.True(model.activeSelf);
         Drive(0.1f);
         float energy = car.myEnergy;
         Drive(2);
@@ -117,29 +119,39 @@ public class ProgressTests : SceneTest
         Assert.Equal(Image.Type.Tiled, car.energySliderFillObject.GetComponent<Image>().type);
         Drive(3.5f);
         Assert.Empty(PowerupsScript.instance.pwrNames);
+        Assert.False(model.activeSelf);
         Assert.True(car.myEnergy < energy);
     }
 
     [Fact]
-    public void ACarPowerupBlinksFasterInItsLastSeconds()
+    public void APickedUpPowerupShowsItsModelOnTheCarBlinkingFasterInItsLastSeconds()
     {
-        LoadDefault();
-        CarPowerupScript blink = null;
-        Host.Build(() =>
-        {
-            blink = DefaultScene.Make<CarPowerupScript>("Magnet");
-            blink.gameObject.AddComponent<MeshRenderer>();
-            DefaultScene.Make("Glow", blink.transform);
-            blink.myDuration = 3;
-        });
-        MeshRenderer mesh = blink.GetComponent<MeshRenderer>();
-        Host.Seconds(0.9f);
-        Assert.True(mesh.enabled);
-        int toggles = 0;
+        DriveScript car = StartRun();
+        float start = Time.time;
+        PowerupsScript.instance.PickedUpPowerup("magnet", 3);
+        GameObject magnet = car.transform.Find("magnet").gameObject;
+        MeshRenderer mesh = magnet.GetComponent<MeshRenderer>();
+        GameObject glow = magnet.transform.GetChild(0).gameObject;
+        Drive(0.9f);
+        Assert.True(magnet.activeSelf && mesh.enabled);
+        var toggles = new System.Collections.Generic.List<float>();
         bool last = mesh.enabled;
-        for (int i = 0; i < 100; i++) { Host.Frame(); if (mesh.enabled != last) toggles++; last = mesh.enabled; }
-        Assert.InRange(toggles, 4, 20);
-        Assert.Equal(mesh.enabled, blink.transform.GetChild(0).gameObject.activeSelf);
+        Until(() =>
+        {
+            if (mesh.enabled != last) { toggles.Add(Time.time - start); Assert.Equal(mesh.enabled, glow.activeSelf); }
+            last = mesh.enabled;
+            return !magnet.activeSelf;
+        });
+        Assert.InRange(Time.time - start, 2.9f, 3.1f);
+        Assert.True(toggles.Count >= 4 && toggles[0] >= 1);
+        for (int i = 2; i < toggles.Count; i++) Assert.True(toggles[i] - toggles[i - 1] < toggles[i - 1] - toggles[i - 2] + 0.001f);
+        Assert.True(toggles[^1] - toggles[^2] < (toggles[1] - toggles[0]) / 2);
+        Assert.Empty(PowerupsScript.instance.pwrNames);
+        // Picked again, and again while its model blinks off: shown whole each time.
+        PowerupsScript.instance.PickedUpPowerup("magnet", 3);
+        Until(() => !mesh.enabled);
+        PowerupsScript.instance.PickedUpPowerup("magnet", 3);
+        Assert.True(mesh.enabled && glow.activeSelf);
     }
 
     [Fact]
