@@ -34,5 +34,11 @@ public class CarPowerupScript : MonoBehaviour
                 myDisablingTime = disablingTime;
             }
         }
+        else
+        {
+            // Shown again or picked again: the blink starts over.
+            disablingTime = 0.5f;
+            myDisablingTime = 0;
+        }
     }
 }

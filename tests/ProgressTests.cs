@@ -127,31 +127,35 @@ public class ProgressTests : SceneTest
     public void APickedUpPowerupShowsItsModelOnTheCarBlinkingFasterInItsLastSeconds()
     {
         DriveScript car = StartRun();
-        float start = Time.time;
-        PowerupsScript.instance.PickedUpPowerup("magnet", 3);
         GameObject magnet = car.transform.Find("magnet").gameObject;
         MeshRenderer mesh = magnet.GetComponent<MeshRenderer>();
         GameObject glow = magnet.transform.GetChild(0).gameObject;
-        Drive(0.9f);
-        Assert.True(magnet.activeSelf && mesh.enabled);
-        var toggles = new System.Collections.Generic.List<float>();
-        bool last = mesh.enabled;
-        Until(() =>
+        System.Collections.Generic.List<float> BlinkRun()
         {
-            if (mesh.enabled != last) { toggles.Add(Time.time - start); Assert.Equal(mesh.enabled, glow.activeSelf); }
-            last = mesh.enabled;
-            return !magnet.activeSelf;
-        });
-        Assert.InRange(Time.time - start, 2.9f, 3.1f);
-        Assert.True(toggles.Count >= 4 && toggles[0] >= 1);
-        for (int i = 2; i < toggles.Count; i++) Assert.True(toggles[i] - toggles[i - 1] < toggles[i - 1] - toggles[i - 2] + 0.001f);
-        Assert.True(toggles[^1] - toggles[^2] < (toggles[1] - toggles[0]) / 2);
-        Assert.Empty(PowerupsScript.instance.pwrNames);
-        // Picked again, and again while its model blinks off: shown whole each time.
+            float start = Time.time;
+            PowerupsScript.instance.PickedUpPowerup("magnet", 3);
+            Assert.True(magnet.activeSelf && mesh.enabled && glow.activeSelf);
+            var toggles = new System.Collections.Generic.List<float>();
+            bool last = true;
+            Until(() =>
+            {
+                if (mesh.enabled != last) { toggles.Add(System.MathF.Round(Time.time - start, 2)); Assert.Equal(mesh.enabled, glow.activeSelf); }
+                last = mesh.enabled;
+                return !magnet.activeSelf;
+            });
+            Assert.InRange(Time.time - start, 2.9f, 3.1f);
+            Assert.Empty(PowerupsScript.instance.pwrNames);
+            return toggles;
+        }
+        var first = BlinkRun();
+        Assert.True(first.Count >= 4 && first[0] >= 1);
+        for (int i = 2; i < first.Count; i++) Assert.True(first[i] - first[i - 1] < first[i - 1] - first[i - 2] + 0.001f);
+        Assert.True(first[^1] - first[^2] < (first[1] - first[0]) / 2);
+        // Picked again after its time was up, and again while its model blinks off: shown whole, blinking as the first time.
+        Assert.Equal(first, BlinkRun());
         PowerupsScript.instance.PickedUpPowerup("magnet", 3);
         Until(() => !mesh.enabled);
-        PowerupsScript.instance.PickedUpPowerup("magnet", 3);
-        Assert.True(mesh.enabled && glow.activeSelf);
+        Assert.Equal(first, BlinkRun());
     }
 
     [Fact]
