@@ -52,7 +52,7 @@ public class CameraEffectsScript : MonoBehaviour
     void Update()
     {
         float targetFovToBe = defFov;
-        // Reset every frame so braking and shake offsets do not pile up across frames.
+        // Reset every frame so braking, nitro and shake offsets do not pile up across frames.
         cms.effectsOffset = Vector3.zero;
 
         float pedalPercent = DriveScript.instance.pedalPercent;
@@ -71,6 +71,7 @@ public class CameraEffectsScript : MonoBehaviour
         if (nitroOn)
         {
             targetFovToBe += nitroFovAdd;
+            cms.effectsOffset += nitroPosAdd;
         }
 
         // Eases toward the target at rate 3 per second instead of snapping the field of view.

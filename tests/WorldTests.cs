@@ -77,6 +77,13 @@ public class WorldTests : SceneTest
         Assert.InRange(grey.GetFloat("_EffectAmount"), 0.2f, 0.5f);
         Drive(2);
         Assert.InRange(grey.GetFloat("_EffectAmount"), 0f, 0.01f);
+        CameraEffectsScript.instance.nitroPosAdd = new Vector3(1, 0.5f, 0);
+        car.StartNitro(0.5f);
+        Drive(0.5f);
+        Assert.Equal(new Vector3(1, 0.5f, 0), cam.GetComponent<CameraMoveScript>().effectsOffset);
+        car.EndNitro();
+        Drive(0.1f);
+        Assert.Equal(Vector3.zero, cam.GetComponent<CameraMoveScript>().effectsOffset);
     }
 
     [Fact]
