@@ -30,6 +30,7 @@ public class OnroadObjectsScript : MonoBehaviour
 
         if (density <= 0)
         {
+            enabled = false;
             return;
         }
 
@@ -39,8 +40,8 @@ public class OnroadObjectsScript : MonoBehaviour
             if (lvl < 20)
             {
                 // Blends density from start to final across levels 10 to 19; level 15 gives perc
-                // 0.5, and levels below 10 give a negative perc.
-                float perc = (lvl - 10) / 10f;
+                // 0.5, and levels below 10 keep densityStart.
+                float perc = Mathf.Clamp01((lvl - 10) / 10f);
                 density = densityFinal * perc + densityStart * (1 - perc);
             }
             else

@@ -173,7 +173,7 @@ public class WorldTests : SceneTest
         DriveScript car = StartRun();
         GameObject prefab = Host.Prefab("OilPrefab");
         var chain = prefab.AddComponent<OnroadObjectsScript>();
-        chain.prefab = prefab; chain.myName = "Oil"; chain.densityStart = 0.5f; chain.orderInSpawn = 3;
+        chain.prefab = prefab; chain.myName = "Oil"; chain.densityStart = 0.5f; chain.densityFinal = 1f; chain.orderInSpawn = 3;
         OnroadObjectsScript first = Object.Instantiate(prefab, new Vector3(-40, 0, 0), Quaternion.identity).GetComponent<OnroadObjectsScript>();
         first.name = "Oil";
         Until(() => first.spawnedNext, false);
@@ -183,6 +183,12 @@ public class WorldTests : SceneTest
         Assert.Contains(gap, new[] { 23f, 33f, 43f, 53f, 63f });
         Assert.Equal("Oil", pieces[1].name);
         Assert.True(pieces[0].GetComponent<OnroadObjectsScript>().spawnedNext);
+        GameObject cone = Host.Prefab("Cone");
+        var none = cone.AddComponent<OnroadObjectsScript>();
+        none.prefab = cone; none.myName = "Cone";
+        Object.Instantiate(cone, car.transform.position, Quaternion.identity);
+        Host.Frames(10);
+        Assert.Single(Object.FindObjectsOfType<OnroadObjectsScript>(), o => o.myName == "Cone");
     }
 
     [Fact]
