@@ -43,7 +43,7 @@ public class CarDetectorScript : MonoBehaviour
 
         // Box centre sits offset plus half the length ahead, e.g. offset 2 and distance 6 centre
         // it at 5, covering 2 to 8.
-        pos = Vector3.zero + transform.forward * (offset + distance / 2f) + transform.up * 1f;
+        pos = Vector3.zero + Vector3.forward * (offset + distance / 2f) + Vector3.up * 1f;
         transform.localPosition = pos;
         
         scale.z = distance;

@@ -63,6 +63,14 @@ public class TrafficTests : SceneTest
         Host.Frames(2);
         Assert.False(detector.hasCarInFront);
         Assert.False(detector.hasObstacleInFront);
+        EnemyCarScript car = Spawn.Enemy(-150, 3);
+        Host.Frame();
+        CarDetectorScript front = null;
+        Host.Build(() => front = DefaultScene.Make<CarDetectorScript>("Detector", car.transform));
+        Host.Frame();
+        Vector3 ahead = car.transform.position + car.transform.forward * (car.avoidCarsDistance / 2) + Vector3.up;
+        Assert.True(Vector3.Distance(ahead, front.transform.position) < 0.01f);
+        Assert.Equal(car.avoidCarsDistance, front.transform.localScale.z);
     }
 
     static CrossroadScript Crossroad(int cars)
