@@ -17,9 +17,9 @@ public class GenerateCoinsScript : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Random.Range(0, 100) returns an int in 0..99, so each frame succeeds with about
-        // (floor(chancePerSecond * deltaTime) + 1) in 100 chance, even when the chance is 0.
-        if (Random.Range(0, 100) <= (chancePerSecond * Time.deltaTime))
+        // Each frame succeeds with chancePerSecond * deltaTime in 100, so chancePerSecond is the
+        // percent chance of a coin a second, and a chance of 0 spawns none.
+        if (Random.Range(0f, 100f) < (chancePerSecond * Time.deltaTime))
             SpawnCoin();
     }
 

@@ -30,8 +30,11 @@ public class CoinTests : SceneTest
         gen.transform.position = new Vector3(-33, 0, 0);
         int before = GameObject.FindGameObjectsWithTag("Coin").Length;
         Host.Frames(500);
+        Assert.Equal(before, GameObject.FindGameObjectsWithTag("Coin").Length);
+        gen.chancePerSecond = 50;
+        Host.Frames(500);
         GameObject[] made = GameObject.FindGameObjectsWithTag("Coin").Skip(before).ToArray();
-        Assert.NotEmpty(made);
+        Assert.InRange(made.Length, 2, 10);
         Assert.All(made, c => Assert.Equal(-230f, c.transform.position.x));
         Assert.All(made, c => Assert.Contains(c.transform.position.z, new[] { -2.25f, -0.75f, 0.75f, 2.25f }));
     }
