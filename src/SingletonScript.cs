@@ -210,9 +210,9 @@ public class SingletonScript : MonoBehaviour
 
             if (values.Length == 3)
             {
-                // double.Parse follows the current culture and throws on text that is not a
-                // number.
-                double coins = double.Parse(values[1]);
+                // The amount is read with a decimal point whatever the device's culture; text that
+                // is not a number throws.
+                double coins = double.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
                 string currency = values[2];
             
                 UnityAdsScript.instance.GetReward((int)coins);

@@ -161,6 +161,15 @@ public class MenuTests : SceneTest
         Assert.Equal(105, PlayerPrefs.GetInt("Coins"));
         AppLovin.Send("REWARDAPPROVED|35|coins");
         Assert.Equal(105, PlayerPrefs.GetInt("Coins"));
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            typeof(SingletonScript).GetField("adReason", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(SingletonScript.instance, "coins");
+            AppLovin.Send("REWARDAPPROVED|35.0|coins");
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(140, PlayerPrefs.GetInt("Coins"));
         SingletonScript.instance.AdBanner(true);
         Assert.True(Advertisement.Banner.isShown);
         SingletonScript.instance.AdBanner(false);
