@@ -68,11 +68,15 @@ public class CrossroadScript : MonoBehaviour {
 			// crossing.
 			vec.z = (vec.z < 15 && vec.z > -15) ? 15 : vec.z;
 			if (GameManagerScript.instance.GetClosestCrossroadCar(vec)) {
-				// Rerolls on the same line until the nearest car is at least carsDistance away; if
-				// the line has no room, this never ends.
-				while (Vector3.Distance(GameManagerScript.instance.GetClosestCrossroadCar(vec).transform.position, vec) < carsDistance) {
+				// Rerolls on the same line until the nearest car is at least carsDistance away; after
+				// 100 rolls the line is taken as full, and this car is not spawned.
+				int rolls = 0;
+				while (Vector3.Distance(GameManagerScript.instance.GetClosestCrossroadCar(vec).transform.position, vec) < carsDistance && rolls++ < 100) {
 					vec = GetRandomPos(randomLine);
 					vec.z = (vec.z < 15 && vec.z > -15) ? 15 : vec.z;
+				}
+				if (Vector3.Distance(GameManagerScript.instance.GetClosestCrossroadCar(vec).transform.position, vec) < carsDistance) {
+					continue;
 				}
 			}
 			SpawnCar(vec, randomLine, Random.Range(0, enemies.Length));

@@ -139,12 +139,17 @@ public class SpawnEnemiesOnRoadScript : MonoBehaviour
             int line = Random.Range(0, linesCount);
             position.z = GameManagerScript.instance.GetLineZ(line);
 
-            // Re-rolls the lane until the car is at least 6 units from the player. This never ends
-            // if every lane is too close.
-            while (Vector3.Distance(car.transform.position, position) < 6.0f)
+            // Re-rolls the lane until the car is at least 6 units from the player. After 100
+            // rolls every lane is taken as too close, and this car is not spawned.
+            int rolls = 0;
+            while (Vector3.Distance(car.transform.position, position) < 6.0f && rolls++ < 100)
             {
                 line = Random.Range(0, linesCount);
                 position.z = GameManagerScript.instance.GetLineZ(line);
+            }
+            if (Vector3.Distance(car.transform.position, position) < 6.0f)
+            {
+                continue;
             }
 
             if (twoSided && line < 2)

@@ -21,6 +21,14 @@ public class TrafficTests : SceneTest
         float x = enemy.transform.position.x;
         Host.Seconds(1);
         Assert.Equal(x - enemy.mySpeed, enemy.transform.position.x, 0.5f);
+
+        SpawnEnemiesOnRoadScript near = Object.FindObjectsOfType<SpawnEnemiesOnRoadScript>().Single(s => s.name == "Road11");
+        near.myEnemiesCount = 20;
+        near.transform.position = new Vector3(car.transform.position.x, 0, 0);
+        Assert.True(System.Threading.Tasks.Task.Run(Host.Frame).Wait(10000), "the block under the car was never filled");
+        EnemyCarScript[] placed = Object.FindObjectsOfType<EnemyCarScript>().Where(e => e.myParentRoad == near.gameObject).ToArray();
+        Assert.Equal(19, placed.Length);
+        Assert.All(placed, e => Assert.True(Vector3.Distance(e.transform.position, car.transform.position) >= 6));
     }
 
     [Fact]
@@ -144,6 +152,12 @@ public class TrafficTests : SceneTest
         Host.Seconds(0.5f);
         Assert.Equal(0, cross.mySafeZone.nOfCars);
         Assert.True(waiting.mySpeed > 0);
+
+        Crossroad(100);
+        Assert.True(System.Threading.Tasks.Task.Run(Host.Frame).Wait(10000), "the crossroad's cars were never placed");
+        Vector3[] placed = Object.FindObjectsOfType<CrossroadCarScript>().Select(c => c.transform.position).ToArray();
+        Assert.InRange(placed.Length, 10, 60);
+        Assert.All(placed.SelectMany((a, i) => placed.Skip(i + 1).Select(b => Vector3.Distance(a, b))), d => Assert.True(d > 4.5f));
     }
 
     [Fact]
