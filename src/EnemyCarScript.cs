@@ -473,6 +473,9 @@ public class EnemyCarScript : MonoBehaviour {
 		}
 	}
     void OnEnable(){
+        // A car the pool hands out again starts as a whole car, not as the wreck it was.
+        beingDestroyed = collided = collidedWithPlayer = false;
+        nowDestroyingTime = 0;
         transform.GetChild(0).gameObject.SetActive(true);
     }
 
@@ -549,8 +552,10 @@ public class EnemyCarScript : MonoBehaviour {
                 StartDestroyingCar();
             }
             // Any car-to-car collision enables gravity and the wheel colliders, whichever branch
-            // ran above.
+            // ran above; only those branches mark the car as being destroyed.
+            bool wrecked = beingDestroyed;
             StartDestroyingCar();
+            beingDestroyed = wrecked;
         }
     }
 

@@ -46,6 +46,27 @@ public class TrafficTests : SceneTest
     }
 
     [Fact]
+    public void ABumpedCarDrivesOnAndAPooledWreckComesBackWhole()
+    {
+        StartRun();
+        Spawn.ClearTraffic();
+        EnemyCarScript back = Spawn.Enemy(-250, 2), front = Spawn.Enemy(-253.5f, 2);
+        Host.Seconds(3);
+        Assert.True(back.collided && front.collided);
+        Assert.True(back && front);
+        Assert.False(back.beingDestroyed || front.beingDestroyed);
+
+        Host.Build(() => front.gameObject.AddComponent<EZObjectPools.PooledObject>());
+        front.StartDestroyingCar();
+        Host.Seconds(2.5f);
+        Assert.False(front.gameObject.activeSelf);
+        front.gameObject.SetActive(true);
+        Host.Seconds(1);
+        Assert.True(front.gameObject.activeSelf);
+        Assert.False(front.beingDestroyed || front.collided);
+    }
+
+    [Fact]
     public void ADetectorCountsTheCarsAndObstaclesInside()
     {
         StartRun();
