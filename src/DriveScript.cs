@@ -1121,6 +1121,8 @@ public class DriveScript : MonoBehaviour
         {
             CameraEffectsScript.instance.StartShake(.1f);
             EnemyCarScript ecs = collision.gameObject.GetComponent<EnemyCarScript>();
+            // Read before this hit marks the car as touched by the player.
+            bool touchedBefore = ecs && ecs.collidedWithPlayer;
 
             EnemyCarScript crs = collision.transform.gameObject.GetComponentInParent<EnemyCarScript>();
             if (crs)
@@ -1139,7 +1141,7 @@ public class DriveScript : MonoBehaviour
                 EnemyCarScript kCar = ecs;
                 // Cars are keyed by the root object's instance ID string, so parts of the same car
                 // count once.
-                diesOnCollision = (diesOnCollision && !(kCar.undestroyableCar)) || killedCars.Contains(collision.transform.root.gameObject.GetInstanceID().ToString()) || kCar.beingDestroyed && !kCar.collidedWithPlayer;
+                diesOnCollision = (diesOnCollision && !(kCar.undestroyableCar)) || killedCars.Contains(collision.transform.root.gameObject.GetInstanceID().ToString()) || kCar.beingDestroyed && !touchedBefore;
 
             }
             if (!diesOnCollision)

@@ -29,6 +29,18 @@ public class CrashTests : SceneTest
     }
 
     [Fact]
+    public void HittingACarThatTrafficWreckedIsNoCrash()
+    {
+        DriveScript car = StartRun();
+        EnemyCarScript wreck = Spawn.Enemy(car.transform.position.x - 3.4f, 1);
+        Host.Frame();
+        wreck.StartDestroyingCar();
+        Until(() => car.killedCars.Count > 0 || car.reviveBtnObject.activeSelf);
+        Assert.False(car.reviveBtnObject.activeSelf || car.gameOver);
+        Assert.True(wreck.collidedWithPlayer);
+    }
+
+    [Fact]
     public void ARunSteeredIntoTheScenesTrafficEndsInACrashBeforeTheEnergyRunsOut()
     {
         DriveScript car = StartRun();
