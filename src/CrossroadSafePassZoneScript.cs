@@ -8,14 +8,14 @@ public class CrossroadSafePassZoneScript : MonoBehaviour {
 	public int nOfCars;
 
 	void OnTriggerEnter(Collider other) {
-		// The collider must have a parent; the enter and exit checks match so the count stays
-		// balanced.
-		if (other.transform.parent.CompareTag("EnemyCar") && (other.gameObject.layer == 9)) {
+		// Colliders without a parent are not counted; the enter and exit checks match so the
+		// count stays balanced.
+		if (other.transform.parent && other.transform.parent.CompareTag("EnemyCar") && (other.gameObject.layer == 9)) {
 			nOfCars++;
 		}
 	}
 	void OnTriggerExit(Collider other) {
-		if (other.transform.parent.CompareTag("EnemyCar") && (other.gameObject.layer == 9)) {
+		if (other.transform.parent && other.transform.parent.CompareTag("EnemyCar") && (other.gameObject.layer == 9)) {
 			nOfCars--;
 		}
 	}

@@ -223,7 +223,7 @@ public class EnemyCarScript : MonoBehaviour {
         // Before driving starts, lane-1 cars ahead of the player in x are removed.
         if(!DriveScript.instance.startedDriving && line==1){
             if(transform.position.x>DriveScript.instance.transform.position.x){
-                Destroy(gameObject);
+                DestroyCar();
             }
         }
 
@@ -435,7 +435,8 @@ public class EnemyCarScript : MonoBehaviour {
             // Opposing cars above lane 0 are kept from moving right.
             if(opposing && line > 0){
                 checkCarsRight = false;
-            }else if (Physics.Raycast(new Vector3(transform.position.x, transform.position.y, myZ) - transform.right * lineSize + transform.forward * carDetectionLength + transform.up * 1, -transform.forward, out hit2, carDetectionLength * 2, mask))
+            }
+            if (Physics.Raycast(new Vector3(transform.position.x, transform.position.y, myZ) - transform.right * lineSize + transform.forward * carDetectionLength + transform.up * 1, -transform.forward, out hit2, carDetectionLength * 2, mask))
             {
                 Debug.Log("Raycast!");
                 checkCarsLeft = false;

@@ -17,9 +17,9 @@ public class ShopItemName : MonoBehaviour
     // Builds "name (level/max)" for an upgrade of the current car (-1).
     int level = ShopManagerScript.instance.GetLevel(-1, myName);
     int maxLevel = ShopManagerScript.instance.GetMaxLevel(-1, myName);
-    // Above 2 levels the stored level is zero-based, so one is added; otherwise the max drops by
-    // one. With max 1 the bar divides by zero.
-    if (maxLevel > 2)
+    // Except for two levels the stored level is zero-based, so one is added; with two levels
+    // (not bought, bought) the max drops by one.
+    if (maxLevel != 2)
     {
       level++;
     }
